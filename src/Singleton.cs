@@ -12,8 +12,8 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
         get
         {
-            // Once any instance is destroyed, returns null instead of creating a new object during
-            // shutdown.
+            // Once the application is quitting, returns null instead of creating a new object during
+            // shutdown; a scene change leaves the next scene to find or make a fresh instance.
             if (applicationIsQuitting)
             {
                 return default(T);
@@ -39,7 +39,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
 
-    public void OnDestroy()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }
