@@ -42,10 +42,7 @@ public class RepairAreaScript : MonoBehaviour
                 {
                     if (collision.gameObject.GetComponent<PlayerScript>().Repairing)
                     {
-                        // Busy is set on the first repairing frame and blocks all later stays
-                        // until any collider exits, so the 1 point only arrives if period already
-                        // exceeded the interval on that frame.
-                        busy = true;
+                        // One point arrives every repairInterval seconds of held repair.
                         if (period > repairInterval)
                         {
                             period = 0f;
