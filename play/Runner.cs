@@ -29,6 +29,7 @@ public static class Runner
     public static void Start()
     {
         Scenes.Register();
+        Host.QuitRequested = false;
         Host.Held.Clear();
         Host.Load("Start");
     }
