@@ -34,6 +34,13 @@ public abstract class GameTest
     protected static T[] All<T>() where T : Component =>
         Host.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
 
+    /// <summary>Random events damage no machine, so a test that outlasts the first event's 3 s stays exact.</summary>
+    protected static void WithoutDamageEvents()
+    {
+        StageController stage = Find("GameController").GetComponent<StageController>();
+        stage.minMachinesDamaged = stage.maxMachinesDamaged = 0;
+    }
+
     protected static void Hit(string key, float amount) => EventDispatcher.instance.DispatchChangeDurability(key, amount);
 
     /// <summary>Plays frames holding the inputs until the condition holds.</summary>

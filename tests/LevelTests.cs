@@ -116,6 +116,7 @@ public class LevelTests : GameTest
     public void Repair_HoldingRepairInsideAMachine_AddsFifteenASecondUpToTheMaximumAndShowsItsSlider()
     {
         Level(1);
+        WithoutDamageEvents();
         MachineScript machine = All<MachineScript>().OrderBy(m => m.transform.position.x).Last();
         Hit(machine.key, -50f);
         Run("frames 10 Repair_P1=1");
@@ -139,6 +140,7 @@ public class LevelTests : GameTest
     public void Repair_OnePlayerAtATime_AndRepairingToFullEndsTheDrain()
     {
         Level(2);
+        WithoutDamageEvents();
         MachineScript machine = All<MachineScript>().OrderBy(m => m.transform.position.x).Last();
         Hit(machine.key, -30f);
         EventDispatcher.instance.DispatchDPSDurability(machine.key, -1f);
