@@ -244,5 +244,10 @@ public class AltPlayerScript : MonoBehaviour
         {
             stairsPosition = Vector2.zero;
         }
+
+        if (collision.CompareTag("Machine"))
+        {
+            isRepairing = false;
+        }
     }
 }

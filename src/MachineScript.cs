@@ -204,5 +204,10 @@ public class MachineScript : MonoBehaviour
     private void OnTriggerExit2D(Collider2D collision)
     {
         Singleton<EventDispatcher>.instance.DispatchHideDurabilitySlider(key);
+        if (collision == repairingPlayerCollider)
+        {
+            isRepairing = false;
+            repairingPlayerCollider = null;
+        }
     }
 }

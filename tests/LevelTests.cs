@@ -156,6 +156,29 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void Repair_DroppingOutOfAMachineWhileHoldingRepair_EndsTheRepair()
+    {
+        Level(1);
+        WithoutDamageEvents();
+        MachineScript machine = All<MachineScript>().First();
+        machine.transform.position = new Vector3(18f, 3.85f);
+        HoldUntil("Horizontal_P1=1", () => Position("Player_1").x > 15.9f);
+        HoldUntil("Vertical_P1=1", () => Position("Player_1").y > 3.5f && !Run("frames 0").Contains("climbing"));
+        Run("frames 40");
+        HoldUntil("Horizontal_P1=1 Repair_P1=1", () => Find("Player_1").GetComponent<AltPlayerScript>().isRepairing);
+
+        Run("frames 80 Vertical_P1=-1 Repair_P1=1");
+        float x = Position("Player_1").x;
+        Run("frames 10 Horizontal_P1=1 Repair_P1=1");
+
+        Assert.Equal(0.5f, Position("Player_1").y, 2);
+        Assert.Equal(x + 0.9f, Position("Player_1").x, 3);
+        Assert.False(machine.GetComponentsInChildren<AudioSource>().Single(s => s.name == "RepairSound").isPlaying);
+        Hit(machine.key, -10f);
+        Assert.Equal(90f, machine.Durability);
+    }
+
+    [Fact]
     public void Player_WalksAndFlips_ClimbsTheLadder_AndDropsThroughThePlatform()
     {
         Level(1);
