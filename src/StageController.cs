@@ -187,7 +187,7 @@ public class StageController : MonoBehaviour
     private void InstantiateMachines()
     {
         /* Array of machines up to count of spawn points. */
-        int[] iter = Enumerable.Range(0, machineSpawnCount).ToArray();
+        int[] iter = Enumerable.Range(0, Mathf.Min(machineSpawnCount, machineSpawnPoints.Length)).ToArray();
 
         /* Randomized array of machines. This combination allows for a random selection of machines. */
         System.Random rnd = new System.Random();

@@ -42,9 +42,20 @@ public class LevelTests : GameTest
         Assert.DoesNotContain("Level1", output.ToString());
     }
 
-    [Fact]
-    public void LevelStart_PlacesEightMachinesAtDistinctSpawnPointsAndThePlayersAtTheirs()
+    [Theory]
+    [InlineData(10)]
+    [InlineData(8)]
+    public void LevelStart_PlacesEightMachinesAtDistinctSpawnPointsAndThePlayersAtTheirs(int spawnPoints)
     {
+        Action level1 = Host.Scenes["Level1"];
+        Host.Scenes["Level1"] = () =>
+        {
+            level1();
+            foreach (Transform point in Find("MachineSpawnPoints").GetComponentsInChildren<Transform>().Skip(1 + spawnPoints))
+            {
+                point.SetParent(null);
+            }
+        };
         Level(3);
 
         Vector2[] machinePoints = Find("MachineSpawnPoints").GetComponentsInChildren<Transform>().Skip(1).Select(t => (Vector2)t.position).ToArray();
