@@ -82,14 +82,13 @@ public class MachineScript : MonoBehaviour
 
     private void ChangeDurability(string key, float amount)
     {
-        // Any non-positive change while this machine is repairing or damaged plays the explosion
-        // and returns, whatever the key, before durability is touched.
+        // A non-positive change for this machine while it is repairing or damaged plays the
+        // explosion; the change is then applied below.
         if (amount <= 0)
         {
-            if (isRepairing || beingDamaged)
+            if (key == this.key && (isRepairing || beingDamaged))
             {
                 explosionSource.Play();
-                return;
             }
         }
 

@@ -100,6 +100,7 @@ public class LevelTests : GameTest
 
         MachineScript[] damaged = All<MachineScript>().Where(m => m.Durability < 100f).ToArray();
         Assert.InRange(damaged.Length, 3, 6);
+        Assert.All(damaged, m => Assert.InRange(m.Durability, 40f, 80f));
         Assert.All(damaged, m => Assert.True(m.GetComponentsInChildren<AudioSource>().Single(s => s.name == "ExplosionSound").isPlaying));
         Assert.DoesNotContain("total 100.0", screen);
     }
@@ -142,6 +143,8 @@ public class LevelTests : GameTest
         Assert.Equal(95f, machine.Durability);
         Assert.Contains($"{machine.name} at {(Vector2)machine.transform.position} durability 95.0 slider 95.0", screen);
         Assert.Contains("Player_1 at " + Position("Player_1") + " repairing", screen);
+        Hit(All<MachineScript>().First(m => m != machine).key, -10f);
+        Assert.False(machine.GetComponentsInChildren<AudioSource>().Single(s => s.name == "ExplosionSound").isPlaying);
         Assert.DoesNotContain("slider", Run("frames 1"));
         Run("frames 60 Repair_P1=1");
         Assert.Equal(100f, machine.Durability);
