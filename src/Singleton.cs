@@ -4,7 +4,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
     private static T _instance;
 
-    private static object _lock = new Object();
+    private static object _lock = new object();
 
     private static bool applicationIsQuitting = false;
 
