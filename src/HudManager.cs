@@ -79,8 +79,7 @@ public class HudManager : MonoBehaviour
         // digits, so 6000 shows as "100:00".
         int minutes = ((int)value) / 60;
         int seconds = ((int)value) % 60;
-        string textValue = minutes.ToString("00") + ":" + seconds.ToString("00");
-        uiTimer.text = textValue;
+        uiTimer.text = minutes.ToString("00") + ":" + seconds.ToString("00");
 
     }
 
