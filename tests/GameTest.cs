@@ -43,6 +43,9 @@ public abstract class GameTest
 
     protected static void Hit(string key, float amount) => EventDispatcher.instance.DispatchChangeDurability(key, amount);
 
+    protected static AudioSource Sound(Component machine, string name) =>
+        machine.GetComponentsInChildren<AudioSource>().Single(s => s.name == name);
+
     /// <summary>Plays frames holding the inputs until the condition holds.</summary>
     protected static void HoldUntil(string inputs, Func<bool> condition)
     {

@@ -101,7 +101,7 @@ public class LevelTests : GameTest
         MachineScript[] damaged = All<MachineScript>().Where(m => m.Durability < 100f).ToArray();
         Assert.InRange(damaged.Length, 3, 6);
         Assert.All(damaged, m => Assert.InRange(m.Durability, 40f, 80f));
-        Assert.All(damaged, m => Assert.True(m.GetComponentsInChildren<AudioSource>().Single(s => s.name == "ExplosionSound").isPlaying));
+        Assert.All(damaged, m => Assert.True(Sound(m, "ExplosionSound").isPlaying));
         Assert.DoesNotContain("total 100.0", screen);
     }
 
@@ -144,7 +144,7 @@ public class LevelTests : GameTest
         Assert.Contains($"{machine.name} at {(Vector2)machine.transform.position} durability 95.0 slider 95.0", screen);
         Assert.Contains("Player_1 at " + Position("Player_1") + " repairing", screen);
         Hit(All<MachineScript>().First(m => m != machine).key, -10f);
-        Assert.False(machine.GetComponentsInChildren<AudioSource>().Single(s => s.name == "ExplosionSound").isPlaying);
+        Assert.False(Sound(machine, "ExplosionSound").isPlaying);
         Assert.DoesNotContain("slider", Run("frames 1"));
         Run("frames 60 Repair_P1=1");
         Assert.Equal(100f, machine.Durability);
@@ -187,7 +187,7 @@ public class LevelTests : GameTest
 
         Assert.Equal(0.5f, Position("Player_1").y, 2);
         Assert.Equal(x + 0.9f, Position("Player_1").x, 3);
-        Assert.False(machine.GetComponentsInChildren<AudioSource>().Single(s => s.name == "RepairSound").isPlaying);
+        Assert.False(Sound(machine, "RepairSound").isPlaying);
         Hit(machine.key, -10f);
         Assert.Equal(90f, machine.Durability);
     }
